@@ -1,0 +1,5 @@
+namespace track.application.Interfaces;
+
+public interface ISportRepository
+{
+}

@@ -1,0 +1,7 @@
+namespace track.application.Models;
+
+public class CrudOrderBy
+{
+    public string ColumnName { get; set; }
+    public bool Descending { get; set; }
+}
