@@ -683,14 +683,14 @@ namespace track.infrastructure.data.Repositories
 
                 if (HasProperty<T>("DeletedAt"))
                 {
-                    // Soft delete only stamps deletedAt; running it again on the same id stamps it
-                    // again, since the WHERE has no deletedAt IS NULL condition.
-                    sql = $"UPDATE {tableName} SET deletedAt = @DeletedAt WHERE {keyName} = @Id";
+                    // Soft delete only stamps deletedAt; "deletedAt IS NULL" keeps the first
+                    // deletion time, so a repeat call affects no row and returns false.
+                    sql = $"UPDATE {tableName} SET deletedAt = @DeletedAt WHERE {keyName} = @Id AND deletedAt IS NULL";
                     parameters = new { Id = id, DeletedAt = DateTime.Now };
                 }
                 else
                 {
-                    sql = $"DELETE FROM {tableName} WHERE {keyName} = @Id";
+                    sql = $"DELETE FROM {tableName} WHERE {keyName} = @Id AND deletedAt IS NULL";
                     parameters = new { Id = id };
                 }
 
@@ -798,11 +798,10 @@ namespace track.infrastructure.data.Repositories
             }
         }
 
-        private static Guid GetGuidRecordId<T>(T entity) where T : class
+        private Guid GetGuidRecordId<T>(T entity) where T : class
         {
-            // Only the Key attribute or an "Id" property are used here, not the type-name fallback
-            // of GetKeyProperty, so entities keyed by that convention are audited with Guid.Empty.
-            var keyProperty = GetKeyPropertyStatic(typeof(T));
+            // The same key as Update and Delete use, the type-name convention included.
+            var keyProperty = GetKeyProperty<T>();
             if (keyProperty == null)
                 return Guid.Empty;
             var recordIdValue = keyProperty.GetValue(entity);

@@ -16,8 +16,8 @@ namespace track.infrastructure.data.Repositories;
 public sealed class RepositoryAuditWriter : IRepositoryAuditWriter
 {
     /// <summary>
-    /// Caches the skip decision per table name, ignoring case. Once a name is stored, later calls
-    /// return the stored value without evaluating the context again.
+    /// Caches per table name, ignoring case, whether the table itself is never audited; the
+    /// caller's App is checked again on every call.
     /// </summary>
     private static readonly ConcurrentDictionary<string, bool> SkipTableCache = new(StringComparer.OrdinalIgnoreCase);
 
@@ -100,20 +100,19 @@ public sealed class RepositoryAuditWriter : IRepositoryAuditWriter
             return true;
         }
 
-        if (SkipTableCache.TryGetValue(tableName, out bool cached))
+        if (!SkipTableCache.TryGetValue(tableName, out bool skip))
         {
-            return cached;
+            // AuditLog is excluded so the audit insert cannot audit itself. The two workresume
+            // tables are excluded too.
+            skip = string.Equals(tableName, "AuditLog", StringComparison.OrdinalIgnoreCase) ||
+                   string.Equals(tableName, "workresume", StringComparison.OrdinalIgnoreCase) ||
+                   string.Equals(tableName, "workresumeextrahours", StringComparison.OrdinalIgnoreCase);
+
+            SkipTableCache.TryAdd(tableName, skip);
         }
 
-        // AuditLog is excluded so the audit insert cannot audit itself. The two workresume tables
-        // and the "Service" app are excluded too.
-        bool skip = string.Equals(tableName, "AuditLog", StringComparison.OrdinalIgnoreCase) ||
-                    string.Equals(tableName, "workresume", StringComparison.OrdinalIgnoreCase) ||
-                    string.Equals(tableName, "workresumeextrahours", StringComparison.OrdinalIgnoreCase) ||
-                    (auditContext != null && string.Equals(auditContext.App, "Service", StringComparison.OrdinalIgnoreCase));
-
-        SkipTableCache.TryAdd(tableName, skip);
-        return skip;
+        // The "Service" app is never audited.
+        return skip || (auditContext != null && string.Equals(auditContext.App, "Service", StringComparison.OrdinalIgnoreCase));
     }
 
     private static AuditLogDto CreateBase(string tableName, string action, IRepositoryAuditContext? auditContext)

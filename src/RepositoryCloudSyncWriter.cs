@@ -106,9 +106,9 @@ VALUES (@Oid, @Query, @CreatedAt, @UpdatedAt, 0)";
                 string formatted = FormatValue(prop.GetValue(parameters));
                 // \B before @ and \b after the name keep @Id from matching inside @IdEmployees.
                 string pattern = @"\B@" + prop.Name + @"\b";
-                // The regex replacement string treats "$" as a group reference, so values
-                // containing "$" may not be copied literally.
-                query = Regex.Replace(query, pattern, formatted);
+                // The value is returned by an evaluator, so a "$" in it is copied literally rather
+                // than read as a group reference.
+                query = Regex.Replace(query, pattern, _ => formatted);
             }
         }
         catch (Exception ex)
