@@ -48,7 +48,7 @@ public class SettingsRepository : ISettingsRepository
                 SELECT e.*
                 {fromQuery}";
 
-        return _repository.UpdateDeleteCustom(updateQuery, "idEmployees", "Employees", selectQuery);
+        return _repository.UpdateDeleteCustom(updateQuery, "idEmployees", "Employees", selectQuery, update: true);
     }
 
     public bool UpsertEmployeeParameters(Guid idEmployees, IList<KeyValuePair<string, string>> entries)

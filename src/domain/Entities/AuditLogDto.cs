@@ -4,7 +4,7 @@ namespace track.domain.Entities;
 
 public class AuditLogDto
 {
-    public Guid Id { get; set; }
+    public Guid Id { get; set; } = Guid.NewGuid();
     public Guid IdEmployees { get; set; }
     public string App { get; set; }
     public string IpAddress { get; set; }
