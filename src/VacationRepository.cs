@@ -45,15 +45,15 @@ namespace track.infrastructure.data.Repositories
 
             string dateFilter = "";
             // The date filter applies only when both bounds are given. A vacation matches if its
-            // start, end or processing date falls in the range, with both bounds included. A
-            // vacation that starts before the range and ends after it matches only if its
-            // processing date falls inside.
+            // start, end or processing date falls in the range, with both bounds included, or if
+            // it starts before the range and ends after it.
             if (startDate.HasValue && endDate.HasValue)
             {
                 dateFilter = $@"
                 AND (
                       v.startDate BETWEEN '{DateTimeHelper.DateTimeToString(startDate.Value)}' AND '{DateTimeHelper.DateTimeToString(endDate.Value)}'
                       OR v.endDate BETWEEN '{DateTimeHelper.DateTimeToString(startDate.Value)}' AND '{DateTimeHelper.DateTimeToString(endDate.Value)}'
+                      OR '{DateTimeHelper.DateTimeToString(startDate.Value)}' BETWEEN v.startDate AND v.endDate
                       OR v.dateOfProccess BETWEEN '{DateTimeHelper.DateTimeToString(startDate.Value)}' AND '{DateTimeHelper.DateTimeToString(endDate.Value)}'
                   )";
             }
