@@ -714,12 +714,12 @@ namespace track.infrastructure.data.Repositories
             if (idEmployeesList == null || idEmployeesList.Count == 0)
                 return new List<TrainingReportViewModel>();
 
-            // The hour part is padded to two digits. Totals of 100 hours or more lose their
-            // leading digits; for example, 6000 minutes shows as "00:00".
+            // The hour part is padded to two digits and never cut; for example, 45 minutes shows
+            // as "00:45" and 6000 minutes as "100:00".
             string sqlQuery = $@"
                 SET DATEFORMAT ymd;
                 SELECT e.idEmployees AS IdEmployee, e.number AS Number, e.name AS Name, d.name AS DepName, e.rhEmployeeNumber AS RhEmployeeNumber,
-                       RIGHT('0' + CAST(SUM(t.numberOfHours) / 60 AS VARCHAR(10)), 2) + ':' + RIGHT('0' + CAST(SUM(t.numberOfHours) % 60 AS VARCHAR(2)), 2) AS TotalStr
+                       CASE WHEN SUM(t.numberOfHours) < 600 THEN '0' ELSE '' END + CAST(SUM(t.numberOfHours) / 60 AS VARCHAR(10)) + ':' + RIGHT('0' + CAST(SUM(t.numberOfHours) % 60 AS VARCHAR(2)), 2) AS TotalStr
                 FROM Training t, Employees e, Department d
                 WHERE t.deletedAt IS NULL AND e.deletedAt IS NULL AND d.deletedAt IS NULL
                       AND t.idEmployee = e.idEmployees AND e.idDepartment = d.idDepartment

@@ -81,7 +81,7 @@ namespace track.infrastructure.data.Repositories
 
         public int GetMaxVisitorNumber()
         {
-            var sqlGetCountEmployee = @"SELECT MAX(number) FROM Employees WHERE deletedAt IS NULL";
+            var sqlGetCountEmployee = @"SELECT MAX(number) FROM Visitors WHERE deletedAt IS NULL";
             // MAX over no rows yields null, which is returned as 0.
             var ret = _repository.QueryScalar<int?>(sqlGetCountEmployee, null).GetValueOrDefault();
             return ret;

@@ -130,7 +130,7 @@ namespace SqlServerStandIn
             if (kind == null || !values.All(v => Fits(kind.Value, v)))
             {
                 kind = values.Count == 0 ? Kind.NVarChar
-                    : values.All(v => v is long) ? Kind.BigInt
+                    : values.All(v => v is long or "") && values.Any(v => v is long) ? Kind.BigInt // int over varchar: '' is 0, as in a UNION
                     : values.All(v => v is long or double) ? Kind.Float
                     : values.All(v => v is string s && Regex.IsMatch(s, @"^\d{4}-\d\d-\d\d \d\d:\d\d:\d\d(\.\d{1,7})?$")) ? Kind.DateTime
                     : Kind.NVarChar;
@@ -158,7 +158,7 @@ namespace SqlServerStandIn
             {
                 Kind.Guid => Guid.Parse((string)value).ToByteArray(),
                 Kind.Int => BitConverter.GetBytes((int)(long)value),
-                Kind.BigInt => BitConverter.GetBytes((long)value),
+                Kind.BigInt => BitConverter.GetBytes(value as long? ?? 0),
                 Kind.Bit => new[] { (byte)(Convert.ToDouble(value, CultureInfo.InvariantCulture) != 0 ? 1 : 0) },
                 Kind.DateTime => DateTimeBytes(SqlEngine.ParseDateTime((string)value).Value),
                 Kind.Float => BitConverter.GetBytes(Convert.ToDouble(value, CultureInfo.InvariantCulture)),
