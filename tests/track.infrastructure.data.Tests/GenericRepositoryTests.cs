@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using System.IO;
 using System.Linq;
 using System.Text;
 using System.Threading;
@@ -72,18 +71,7 @@ public class GenericRepositoryTests
         Assert.Equal(1, repository.ExecuteCustom("INSERT INTO City (idCity, name) VALUES (@Id, @Name)", new { Id = idCity, Name = "Porto" }));
         Assert.Equal(1, repository.ExecuteCustom("UPDATE City SET name = 'Faro' WHERE idCity = @Id", new { Id = idCity }));
 
-        var log = new StringWriter();
-        var error = Console.Error;
-        Console.SetError(log);
-        try
-        {
-            Assert.Empty(repository.QueryCustom<EmployeeDto>("SELECT * FROM NoSuchTable"));
-        }
-        finally
-        {
-            Console.SetError(error);
-        }
-        Assert.Contains("GenericRepository.QueryCustom: SELECT * FROM NoSuchTable", log.ToString());
+        Assert.Contains("GenericRepository.QueryCustom: SELECT * FROM NoSuchTable", CapturedLog.Of(() => Assert.Empty(repository.QueryCustom<EmployeeDto>("SELECT * FROM NoSuchTable"))));
         Assert.Equal(3, repository.QueryScalar<int>("SELECT COUNT(*) FROM Employees WHERE deletedAt IS NULL AND number <= 3"));
     }
 
@@ -147,18 +135,7 @@ public class GenericRepositoryTests
         Assert.Equal(["gamma"], Observations(repository.GetByFilters<VacationDto>([Filter("idEmployees", FilterOperator.Equal, employee), Filter("startDate", FilterOperator.GreaterThan, new DateTime(2030, 2, 10))])));
         Assert.Equal(["gamma"], Observations(repository.GetByFilters<VacationDto>([Filter("idEmployees", FilterOperator.Equal, employee), Filter("dateOfProccess", FilterOperator.IsNull)])));
 
-        var log = new StringWriter();
-        var error = Console.Error;
-        Console.SetError(log);
-        try
-        {
-            Assert.Empty(repository.GetByFilters<VacationDto>([Filter("idEmployees", FilterOperator.Equal, employee), Filter("idEmployee", FilterOperator.Equal, employee)]));
-        }
-        finally
-        {
-            Console.SetError(error);
-        }
-        Assert.Contains("Column 'idEmployee' does not exist on type", log.ToString());
+        Assert.Contains("Column 'idEmployee' does not exist on type", CapturedLog.Of(() => Assert.Empty(repository.GetByFilters<VacationDto>([Filter("idEmployees", FilterOperator.Equal, employee), Filter("idEmployee", FilterOperator.Equal, employee)]))));
     }
 
     [Fact]

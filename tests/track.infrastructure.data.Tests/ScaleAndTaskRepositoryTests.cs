@@ -1,5 +1,4 @@
 using System;
-using System.IO;
 using System.Linq;
 using track.infrastructure.data.Repositories;
 using Xunit;
@@ -42,21 +41,14 @@ public class ScaleAndTaskRepositoryTests
     public void EmptyEmployeeListsAnswerEmptyWithoutAQuery()
     {
         var offline = new GenericRepository("not a connection string", new RepositoryAuditWriter(), new RepositoryCloudSyncWriter());
-        var log = new StringWriter();
-        var error = Console.Error;
-        Console.SetError(log);
-        try
+        var log = CapturedLog.Of(() =>
         {
             Assert.Empty(new ScheduleChangeRepository(offline).GetScheduleChangeRequestListDto([], May10, May11));
             Assert.Empty(new ScheduleChangeRepository(offline).GetScheduleChangeViewModel([], May10, May11));
             Assert.Empty(new ScaleRepository(offline).GetEmployeeScaleServiceListDto([]));
             Assert.Empty(new TaskManagementRepository(offline).GetEmployeeTaskManagementListDto([]));
             Assert.Empty(new TaskManagementRepository(offline).GetTaskManagementEmployeeOrMachineMovementListDtoToClose([], May10, May11));
-        }
-        finally
-        {
-            Console.SetError(error);
-        }
-        Assert.DoesNotContain("GenericRepository", log.ToString());
+        });
+        Assert.DoesNotContain("GenericRepository", log);
     }
 }
