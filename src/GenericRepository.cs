@@ -494,9 +494,8 @@ namespace track.infrastructure.data.Repositories
                     // and Delete, which require at least one affected row.
                     var response = connection.Execute(sql, parameters) >= 0;
 
-                    // The command is queued with null parameters, so only the SQL text is passed
-                    // to the cloud writer.
-                    cloudSyncWriter?.EnqueueIfEnabled(sql, null, SendToCloud, connectionString);
+                    // The command is queued with its parameters, so the cloud gets their values.
+                    cloudSyncWriter?.EnqueueIfEnabled(sql, parameters, SendToCloud, connectionString);
 
                     // Calls whose App is "Service" are never audited here.
                     if (response && oldValues.Count > 0 && App != "Service")
@@ -690,7 +689,7 @@ namespace track.infrastructure.data.Repositories
                 }
                 else
                 {
-                    sql = $"DELETE FROM {tableName} WHERE {keyName} = @Id AND deletedAt IS NULL";
+                    sql = $"DELETE FROM {tableName} WHERE {keyName} = @Id";
                     parameters = new { Id = id };
                 }
 

@@ -103,10 +103,12 @@ public sealed class RepositoryAuditWriter : IRepositoryAuditWriter
         if (!SkipTableCache.TryGetValue(tableName, out bool skip))
         {
             // AuditLog is excluded so the audit insert cannot audit itself. The two workresume
-            // tables are excluded too.
-            skip = string.Equals(tableName, "AuditLog", StringComparison.OrdinalIgnoreCase) ||
-                   string.Equals(tableName, "workresume", StringComparison.OrdinalIgnoreCase) ||
-                   string.Equals(tableName, "workresumeextrahours", StringComparison.OrdinalIgnoreCase);
+            // tables are excluded too. The name is compared without the brackets GenericRepository
+            // puts around it.
+            string name = tableName.Trim('[', ']');
+            skip = string.Equals(name, "AuditLog", StringComparison.OrdinalIgnoreCase) ||
+                   string.Equals(name, "workresume", StringComparison.OrdinalIgnoreCase) ||
+                   string.Equals(name, "workresumeextrahours", StringComparison.OrdinalIgnoreCase);
 
             SkipTableCache.TryAdd(tableName, skip);
         }

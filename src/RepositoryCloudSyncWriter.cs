@@ -92,6 +92,18 @@ VALUES (@Oid, @Query, @CreatedAt, @UpdatedAt, 0)";
                 return query;
             }
 
+            // Dapper's DynamicParameters hold their values by name, not as properties.
+            if (parameters is DynamicParameters dynamicParameters)
+            {
+                foreach (string name in dynamicParameters.ParameterNames)
+                {
+                    string value = FormatValue(dynamicParameters.Get<object>(name));
+                    query = Regex.Replace(query, @"\B@" + name + @"\b", _ => value);
+                }
+
+                return query;
+            }
+
             // Reads public instance properties of the parameter object, for example an anonymous
             // type. Indexers are skipped because GetValue needs arguments for them.
             PropertyInfo[] properties = parameters.GetType().GetProperties(BindingFlags.Public | BindingFlags.Instance);

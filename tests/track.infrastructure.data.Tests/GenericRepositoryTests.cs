@@ -6,6 +6,7 @@ using System.Threading;
 using Newtonsoft.Json;
 using track.application.Enums;
 using track.application.Models;
+using track.domain;
 using track.domain.Entities;
 using Xunit;
 
@@ -39,6 +40,17 @@ public class GenericRepositoryTests
             DateOfProccess = new DateTime(2025, 6, 2, 9, 15, 30),
             CreatedAt = new DateTime(2025, 6, 1, 8, 30, 0)
         };
+    }
+
+    [TableName("Parameters")]
+    private class ParameterDto
+    {
+        public Guid IdParameters { get; set; }
+    }
+
+    [TableName("AuditLog")]
+    private class AuditLogRow : AuditLogDto
+    {
     }
 
     private string[] SyncedStatements()
@@ -160,6 +172,7 @@ public class GenericRepositoryTests
     public void DeleteSoftDeletesOnceAndAuditsTheOldEntity()
     {
         var repository = fixture.NewRepository();
+        repository.SendToCloud = true;
         var vacation = NewVacation();
         Assert.True(repository.Insert(vacation));
         DateTime? DeletedAt(Guid id) => repository.QueryScalar<DateTime?>("SELECT deletedAt FROM Vacations WHERE idVacations = @Id", new { Id = id });
@@ -182,13 +195,30 @@ public class GenericRepositoryTests
         Assert.True(repository.DeleteByColumns<VacationDto>(new Dictionary<string, object> { { "idEmployees", employee }, { "approved", false } }));
         Assert.NotNull(DeletedAt(second.IdVacations));
         Assert.Null(DeletedAt(first.IdVacations));
+        Assert.Contains(SyncedStatements(), s => s.StartsWith("UPDATE [Vacations] SET deletedAt = '20") && s.EndsWith($"WHERE idEmployees = '{employee}' AND approved = 0 AND deletedAt IS NULL"));
+        Assert.True(repository.UpdateDeleteCustom("UPDATE Vacations SET observations = @Obs WHERE idEmployees = @Emp", parameters: new { Obs = "bulk edit", Emp = employee }));
+        Assert.Contains($"UPDATE Vacations SET observations = 'bulk edit' WHERE idEmployees = '{employee}'", SyncedStatements());
         Assert.True(repository.DeleteByColumn<VacationDto>(employee, "idEmployees"));
         Assert.NotNull(DeletedAt(first.IdVacations));
         Assert.False(repository.DeleteByColumn<VacationDto>(employee, "idEmployees"));
     }
 
     [Fact]
-    public void ServiceWritesAreNotAuditedWhileOtherWritesToTheSameTableAre()
+    public void DeleteRemovesARowWithoutDeletedAtAndAuditsItsOldValues()
+    {
+        var repository = fixture.NewRepository();
+        var parameter = new ParameterDto { IdParameters = Guid.NewGuid() };
+        Assert.True(repository.Insert(parameter));
+
+        Assert.True(repository.Delete<ParameterDto>(parameter.IdParameters));
+
+        Assert.Null(repository.Get<ParameterDto>(parameter.IdParameters));
+        var audit = repository.QueryCustom<AuditLogDto>("SELECT * FROM AuditLog WHERE action = 'Delete' AND recordId = @Id", new { Id = parameter.IdParameters }).Single();
+        Assert.Equal(JsonConvert.SerializeObject(parameter), audit.OldValues);
+    }
+
+    [Fact]
+    public void ServiceWritesAndAuditLogRowsAreNotAuditedWhileOtherWritesAre()
     {
         var repository = fixture.NewRepository();
         var byService = NewVacation();
@@ -202,5 +232,8 @@ public class GenericRepositoryTests
 
         Assert.Equal(0, Audits(byService));
         Assert.Equal(1, Audits(byPortal));
+        var row = new AuditLogRow { Action = "Login", ActionDate = DateTime.Now };
+        Assert.True(repository.Insert(row));
+        Assert.Equal(0, repository.QueryScalar<int>("SELECT COUNT(*) FROM AuditLog WHERE newValues LIKE @Id", new { Id = $"%{row.Id}%" }));
     }
 }
