@@ -3,7 +3,9 @@
 // batches statement by statement under a lock and buffers each statement's outcome.
 using System;
 using System.Collections.Generic;
+using System.Data.SqlTypes;
 using System.Globalization;
+using System.Linq;
 using System.Text.RegularExpressions;
 using Microsoft.Data.Sqlite;
 
@@ -24,6 +26,12 @@ namespace SqlServerStandIn
                 Text(text) is string s ? s.Substring(Math.Max(0, s.Length - (int)Math.Max(0, count))) : null);
             connection.CreateFunction("tsql_datetime", (object value) => ParseDateTime(Text(value)) is DateTime d ? FormatDateTime(d) : null);
             connection.CreateFunction("DATEPART", (string part, object value) => DatePart(part, value));
+
+            // The schema's text columns compare as SQL_Latin1_General_CP1_CI_AS does (case-insensitive, accent-sensitive,
+            // Ó beside O), its uniqueidentifier columns in SqlGuid's order (last bytes first) and equal in any letter case.
+            connection.CreateCollation("TSQL", (a, b) => CultureInfo.InvariantCulture.CompareInfo.Compare(a, b, CompareOptions.IgnoreCase));
+            connection.CreateCollation("GUID", (a, b) => Guid.TryParse(a, out Guid x) && Guid.TryParse(b, out Guid y)
+                ? new SqlGuid(x).CompareTo(new SqlGuid(y)) : string.Compare(a, b, StringComparison.OrdinalIgnoreCase));
         }
 
         public static DateTime? ParseDateTime(string text)
@@ -86,16 +94,7 @@ namespace SqlServerStandIn
 
         private StatementResult Run(string statement, IDictionary<string, object> parameters)
         {
-            using SqliteCommand command = connection.CreateCommand();
-            command.CommandText = statement;
-            foreach (Match name in Regex.Matches(statement, @"@\w+"))
-            {
-                if (parameters != null && !command.Parameters.Contains(name.Value) && parameters.TryGetValue(name.Value, out object value))
-                {
-                    command.Parameters.AddWithValue(name.Value, value ?? DBNull.Value);
-                }
-            }
-
+            using SqliteCommand command = Command(statement, parameters);
             using SqliteDataReader reader = command.ExecuteReader();
             var result = new StatementResult
             {
@@ -107,9 +106,20 @@ namespace SqlServerStandIn
             };
             for (int i = 0; i < reader.FieldCount; i++)
             {
-                string type = reader.GetDataTypeName(i).ToLowerInvariant();
                 result.Names.Add(reader.GetName(i));
-                result.DeclaredTypes.Add(type is "integer" or "real" or "text" or "blob" ? null : type);
+                result.DeclaredTypes.Add(DeclaredType(reader, i));
+            }
+
+            // SQLite types a UNION's column from its first SELECT only; where that is an expression such as '',
+            // the column takes the declared type that a later SELECT gives it, as SQL Server's type precedence does.
+            foreach (string branch in result.DeclaredTypes.Contains(null) ? TsqlRewriter.UnionBranches(statement).Skip(1) : [])
+            {
+                using SqliteCommand branchCommand = Command($"SELECT * FROM ({branch}) LIMIT 0", parameters);
+                using SqliteDataReader branchReader = branchCommand.ExecuteReader();
+                for (int i = 0; i < result.DeclaredTypes.Count; i++)
+                {
+                    result.DeclaredTypes[i] ??= DeclaredType(branchReader, i);
+                }
             }
 
             while (reader.Read())
@@ -121,6 +131,28 @@ namespace SqlServerStandIn
 
             result.Affected = result.IsQuery ? result.Rows.Count : Math.Max(0, reader.RecordsAffected);
             return result;
+        }
+
+        private SqliteCommand Command(string statement, IDictionary<string, object> parameters)
+        {
+            SqliteCommand command = connection.CreateCommand();
+            command.CommandText = statement;
+            foreach (Match name in Regex.Matches(statement, @"@\w+"))
+            {
+                if (parameters != null && !command.Parameters.Contains(name.Value) && parameters.TryGetValue(name.Value, out object value))
+                {
+                    command.Parameters.AddWithValue(name.Value, value ?? DBNull.Value);
+                }
+            }
+
+            return command;
+        }
+
+        // The column's declared type (lower case, without "(...)"), or null for an expression column.
+        private static string DeclaredType(SqliteDataReader reader, int i)
+        {
+            string type = reader.GetDataTypeName(i).ToLowerInvariant();
+            return type is "integer" or "real" or "text" or "blob" ? null : type;
         }
 
         private void LoadSchema()

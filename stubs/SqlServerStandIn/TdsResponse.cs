@@ -130,7 +130,7 @@ namespace SqlServerStandIn
             if (kind == null || !values.All(v => Fits(kind.Value, v)))
             {
                 kind = values.Count == 0 ? Kind.NVarChar
-                    : values.All(v => v is long or "") && values.Any(v => v is long) ? Kind.BigInt // int over varchar: '' is 0, as in a UNION
+                    : values.All(v => v is long) ? Kind.BigInt
                     : values.All(v => v is long or double) ? Kind.Float
                     : values.All(v => v is string s && Regex.IsMatch(s, @"^\d{4}-\d\d-\d\d \d\d:\d\d:\d\d(\.\d{1,7})?$")) ? Kind.DateTime
                     : Kind.NVarChar;
@@ -144,8 +144,9 @@ namespace SqlServerStandIn
             return kind switch
             {
                 Kind.Guid => value is string s && Regex.IsMatch(s, "^[0-9a-fA-F]{8}(-[0-9a-fA-F]{4}){3}-[0-9a-fA-F]{12}$"),
-                Kind.Int => value is long l && l >= int.MinValue && l <= int.MaxValue,
-                Kind.BigInt => value is long,
+                // '' is 0 in an int column, as SQL Server converts it.
+                Kind.Int => value is "" || value is long l && l >= int.MinValue && l <= int.MaxValue,
+                Kind.BigInt => value is long or "",
                 Kind.DateTime => value is string s && SqlEngine.ParseDateTime(s) != null,
                 Kind.Bit or Kind.Float => value is long or double,
                 _ => true,
@@ -157,7 +158,7 @@ namespace SqlServerStandIn
             byte[] bytes = value == null ? null : kind switch
             {
                 Kind.Guid => Guid.Parse((string)value).ToByteArray(),
-                Kind.Int => BitConverter.GetBytes((int)(long)value),
+                Kind.Int => BitConverter.GetBytes((int)(value as long? ?? 0)),
                 Kind.BigInt => BitConverter.GetBytes(value as long? ?? 0),
                 Kind.Bit => new[] { (byte)(Convert.ToDouble(value, CultureInfo.InvariantCulture) != 0 ? 1 : 0) },
                 Kind.DateTime => DateTimeBytes(SqlEngine.ParseDateTime((string)value).Value),

@@ -15,6 +15,8 @@ namespace SqlServerStandIn
 
         private static readonly string[] StringFunctions = { "RIGHT", "LEFT", "LTRIM", "RTRIM", "SUBSTRING", "UPPER", "LOWER", "REPLACE" };
 
+        private static readonly Regex Union = new Regex(@"\G\bUNION(\s+ALL)?\b", Options);
+
         private static readonly string[] NumericTypes = { "bit", "int", "bigint", "smallint", "tinyint", "float", "real", "decimal", "numeric", "money" };
 
         // The SQLite statements for a T-SQL batch. schema: table -> column -> declared type (lower case, without "(...)"),
@@ -25,7 +27,8 @@ namespace SqlServerStandIn
             if (Regex.IsMatch(sql, @"\bCREATE\s+TABLE\b", Options))
             {
                 sql = Regex.Replace(Regex.Replace(sql, @"\bCOLLATE\s+\w+", "", Options), @"(?<![\[\w])(n?varchar|n?char|n?text|uniqueidentifier)(?![\]\w])(\s*\(\s*(\d+|max)\s*\))?",
-                    m => m.Groups[1].Value + (m.Groups[3].Value.ToLowerInvariant() == "max" ? "" : m.Groups[2].Value) + " COLLATE NOCASE", Options);
+                    m => m.Groups[1].Value + (m.Groups[3].Value.ToLowerInvariant() == "max" ? "" : m.Groups[2].Value)
+                    + (m.Groups[1].Value.ToLowerInvariant() == "uniqueidentifier" ? " COLLATE GUID" : " COLLATE TSQL"), Options);
             }
 
             sql = OuterApply(sql);
@@ -43,6 +46,26 @@ namespace SqlServerStandIn
                 return "UPDATE " + m.Groups[3].Value + " SET " + Regex.Replace(m.Groups[2].Value + " " + m.Groups[4].Value, alias, "", Options);
             }, Options);
             return Split(sql, ';').Select(s => s.Trim()).Where(s => s.Length > 0).ToList();
+        }
+
+        // The SELECTs that UNION [ALL] joins outside brackets and literals, the last without the ORDER BY of the whole.
+        public static List<string> UnionBranches(string sql)
+        {
+            var branches = new List<string>();
+            int depth = 0, start = 0;
+            for (int i = 0; i < sql.Length; i = Skip(sql, i))
+            {
+                depth += sql[i] == '(' ? 1 : sql[i] == ')' ? -1 : 0;
+                Match union = depth == 0 ? Union.Match(sql, i) : Match.Empty;
+                if (union.Success)
+                {
+                    branches.Add(sql.Substring(start, i - start));
+                    start = i + union.Length;
+                }
+            }
+
+            branches.Add(Regex.Replace(sql.Substring(start), @"\bORDER\s+BY\b[^()']*$", "", Options));
+            return branches;
         }
 
         private static string StripComments(string sql)

@@ -58,9 +58,10 @@ public class ReportRepositoryEmployeeTests
         Assert.Equal([$"{Sara}|602|Sara|Lab6|0|"], reports.GetEmployeesSuperiorReportViewModelList([Rui, Sara], false).Select(e => $"{e.IdEmployee}|{e.Number}|{e.Name}|{e.Department}|{e.NumberSup}|{e.NameSup}"));
         Assert.Equal([$"{Rui}|601|Rui|Ops6|RH601|602|Sara"], reports.GetEmployeesSubordinateReportViewModelList([Sara])
             .Select(e => $"{e.IdEmployee}|{e.Number}|{e.Name}|{e.Department}|{e.RhEmployeeNumber}|{e.NumberSup}|{e.NameSup}"));
+        string History(EmployeeChangeHistory h) => $"{h.Number}|{h.Name}|{h.Department}|{h.RelatedNumber}|{h.RelatedName}|{h.StartDate:yyyy-MM-dd}|{h.EndDate:yyyy-MM-dd}|{h.Type}";
         Assert.Equal(["601|Rui|Ops6|0|Lab6|2031-01-02|2031-02-01|Departamento", "601|Rui|Ops6|602|Sara|2031-01-05||Chefia", "602|Sara|Lab6|601|Rui|2031-01-06|2031-01-20|Chefia"],
-            reports.GetEmployeeChangeHistoryDto([Rui, Sara], new DateTime(2031, 1, 1), new DateTime(2031, 1, 31))
-                .Select(h => $"{h.Number}|{h.Name}|{h.Department}|{h.RelatedNumber}|{h.RelatedName}|{h.StartDate:yyyy-MM-dd}|{h.EndDate:yyyy-MM-dd}|{h.Type}"));
+            reports.GetEmployeeChangeHistoryDto([Rui, Sara], new DateTime(2031, 1, 1), new DateTime(2031, 1, 31)).Select(History));
+        Assert.Equal(["601|Rui|Ops6|0|Lab6|2031-01-02|2031-02-01|Departamento"], reports.GetEmployeeChangeHistoryDto([Rui], new DateTime(2031, 1, 1), new DateTime(2031, 1, 3)).Select(History));
     }
 
     [Fact]

@@ -24,6 +24,7 @@ public class ScaleAndTaskRepositoryTests
     {
         Assert.Equal([Id(28, 2), Id(28, 1)], scales.GetScaleServiceListDtoByUser(UserAna).Select(s => s.Id_ScalesServices));
         Assert.Equal([Id(30, 2), Id(30, 1)], scales.GetEmployeeScaleServiceListDto([EmpDept]).Select(s => s.IdEmployeesScalesServices));
+        Assert.Equal([Id(30, 4), Id(30, 3)], scales.GetEmployeeScaleServiceListDto([new("e1000000-0000-0000-0000-000000000002"), new("e3000000-0000-0000-0000-000000000001")]).Select(s => s.IdEmployeesScalesServices));
         Assert.Equal(12, scales.GetNumberOfHoursCompensation(Id(28, 1), EmpDept, May10, May11));
         Assert.Equal(0, scales.GetNumberOfHoursCompensation(Id(28, 2), EmpDept, May10, May11));
     }

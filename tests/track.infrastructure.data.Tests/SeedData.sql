@@ -208,3 +208,10 @@ INSERT INTO Visitors (idVisitors, number, name, company, allowMasterAssociation,
 INSERT INTO VisitorCardRequisition (idVisitorCardRequisition, idVisitor, cardNumber, balance, requisitionDate, returnDate) VALUES
 ('53700000-0000-0000-0000-000000000001', '53600000-0000-0000-0000-000000000001', '5005', 2.50, '2030-05-10 08:00:00', NULL),
 ('53700000-0000-0000-0000-000000000002', '53600000-0000-0000-0000-000000000002', '5005', 0, '2030-05-01 08:00:00', '2030-05-02 08:00:00');
+
+-- Issue 11, the stand-in's order: names that sort Ó beside O, ids that sort by their last bytes first (one in upper case).
+INSERT INTO Department (idDepartment, name) VALUES ('a0600000-0000-0000-0000-000000000001', 'Produção'), ('a0600000-0000-0000-0000-000000000002', 'Óptica'),
+('a0600000-0000-0000-0000-000000000003', 'Qualidade'), ('a0600000-0000-0000-0000-000000000004', 'Armazém');
+INSERT INTO EmployeesScalesServices (idEmployeesScalesServices, idEmployees, id_ScalesServices) VALUES
+('53000000-0000-0000-0000-000000000003', 'E1000000-0000-0000-0000-000000000002', '52800000-0000-0000-0000-000000000001'),
+('53000000-0000-0000-0000-000000000004', 'e3000000-0000-0000-0000-000000000001', '52800000-0000-0000-0000-000000000001');

@@ -43,6 +43,7 @@ public class UserRepositoryTests
     public void DepartmentsCostCentresSectorsForAdminOrLinked()
     {
         Assert.Equal([DeptA, DeptB], repository.GetDepartmentListDtoByUser(UserAna, true).Select(d => d.IdDepartment).Where(Mine));
+        Assert.Equal(["Armazém", "Óptica", "Produção", "Qualidade"], repository.GetDepartmentListDtoByUser(UserAna, true).Where(d => d.IdDepartment.ToString().StartsWith('a')).Select(d => d.Name));
         Assert.Equal("Dept5 A", Assert.Single(repository.GetDepartmentListDtoByUser(UserAna, false)).Name);
         Assert.Equal([Id(8, 1), Id(8, 2)], repository.GetCostCenterListDtoByUser(UserAna, true).Select(c => c.IdCostCenter).Where(Mine));
         Assert.Equal("CC5 A", Assert.Single(repository.GetCostCenterListDtoByUser(UserAna, false)).Name);
