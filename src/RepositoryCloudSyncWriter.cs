@@ -97,8 +97,7 @@ VALUES (@Oid, @Query, @CreatedAt, @UpdatedAt, 0)";
             {
                 foreach (string name in dynamicParameters.ParameterNames)
                 {
-                    string value = FormatValue(dynamicParameters.Get<object>(name));
-                    query = Regex.Replace(query, @"\B@" + name + @"\b", _ => value);
+                    query = ReplaceParameter(query, name, dynamicParameters.Get<object>(name));
                 }
 
                 return query;
@@ -115,12 +114,7 @@ VALUES (@Oid, @Query, @CreatedAt, @UpdatedAt, 0)";
                     continue;
                 }
 
-                string formatted = FormatValue(prop.GetValue(parameters));
-                // \B before @ and \b after the name keep @Id from matching inside @IdEmployees.
-                string pattern = @"\B@" + prop.Name + @"\b";
-                // The value is returned by an evaluator, so a "$" in it is copied literally rather
-                // than read as a group reference.
-                query = Regex.Replace(query, pattern, _ => formatted);
+                query = ReplaceParameter(query, prop.Name, prop.GetValue(parameters));
             }
         }
         catch (Exception ex)
@@ -129,6 +123,16 @@ VALUES (@Oid, @Query, @CreatedAt, @UpdatedAt, 0)";
         }
 
         return query;
+    }
+
+    private static string ReplaceParameter(string query, string name, object? value)
+    {
+        string formatted = FormatValue(value);
+        // \B before @ and \b after the name keep @Id from matching inside @IdEmployees.
+        string pattern = @"\B@" + name + @"\b";
+        // The value is returned by an evaluator, so a "$" in it is copied literally rather
+        // than read as a group reference.
+        return Regex.Replace(query, pattern, _ => formatted);
     }
 
     private static string FormatValue(object? value)
