@@ -672,6 +672,7 @@ namespace track.infrastructure.data.Repositories
                 INNER JOIN Employees e2 ON e2.idEmployees = es.idEmployeesSuperior
                 WHERE e2.enable = 'True' AND (e2.typeOfApproval = 0 OR e2.typeOfApproval = 3 OR e2.typeOfApproval = 4) 
                 AND es.deletedAt IS NULL
+                AND e1.enable = 'True' AND e1.deletedAt IS NULL
                 AND e2.idEmployees IN ({DomainLogicHelper.ListGuidToStringSql(idEmployeesList)})
                 ORDER BY e2.number;";
 
