@@ -817,7 +817,7 @@ namespace track.infrastructure.data.Repositories
             var dict = (IDictionary<string, object>)obj;
             if (!dict.ContainsKey(propertyName))
                 return Guid.Empty;
-            return (Guid)dict[propertyName];
+            return dict[propertyName] is Guid recordId ? recordId : Guid.Empty;
         }
 
         private void BulkInsertAuditLogs(List<AuditLogDto> auditLogs, IDbConnection connection)
