@@ -30,8 +30,8 @@ public sealed class RepositoryCloudSyncWriter : IRepositoryCloudSyncWriter
                 return;
             }
 
-            // Only statements whose text contains INSERT, UPDATE or DELETE anywhere, in any case,
-            // are queued. Plain reads return here.
+            // Only statements holding the word INSERT, UPDATE or DELETE, in any case, are queued.
+            // Plain reads return here.
             if (!ContainsDml(sql))
             {
                 return;
@@ -78,9 +78,8 @@ VALUES (@Oid, @Query, @CreatedAt, @UpdatedAt, 0)";
         }
 
         string upper = sql.ToUpperInvariant();
-        // This is a substring test, so a column such as "updatedAt" in a SELECT also counts as
-        // DML.
-        return upper.Contains("INSERT") || upper.Contains("UPDATE") || upper.Contains("DELETE");
+        // Whole words only, so a column such as "updatedAt" in a SELECT is not taken for DML.
+        return Regex.IsMatch(upper, @"\b(INSERT|UPDATE|DELETE)\b");
     }
 
     private static string ReplaceParametersWithValues(string query, object parameters)
