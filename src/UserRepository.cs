@@ -40,8 +40,8 @@ namespace track.infrastructure.data.Repositories
         /// </summary>
         public UserDto GetByUsername(string username)
         {
-            var sqlGetByUsernameAndPassword = "SELECT * FROM Users WHERE deletedAt IS NULL AND (username = @Username OR usernameAD = @Username)";
-            return _genericRepository.QueryCustom<UserDto>(sqlGetByUsernameAndPassword,
+            var sqlGetByUsername = "SELECT * FROM Users WHERE deletedAt IS NULL AND (username = @Username OR usernameAD = @Username)";
+            return _genericRepository.QueryCustom<UserDto>(sqlGetByUsername,
                 new { Username = username }).FirstOrDefault();
         }
         public UserDto GetByEmployeeId(Guid employeeId)
@@ -177,7 +177,7 @@ namespace track.infrastructure.data.Repositories
         /// </summary>
         public List<SectorDto> GetSectorListDtoByUser(Guid idUsers)
         {
-            var sqlGetListSectorListDtoByUser = $@"
+            var sqlGetSectorListDtoByUser = $@"
                 SET DATEFORMAT ymd;
                 SELECT s.*
                 FROM Sectors AS s
@@ -185,7 +185,7 @@ namespace track.infrastructure.data.Repositories
                 WHERE s.deletedAt IS NULL AND us.deletedAt IS NULL AND us.idUsers = '{idUsers}'
                 ORDER BY s.name";
 
-            return _genericRepository.QueryCustom<SectorDto>(sqlGetListSectorListDtoByUser, null).ToList();
+            return _genericRepository.QueryCustom<SectorDto>(sqlGetSectorListDtoByUser, null).ToList();
         }
 
         /// <summary>
@@ -363,8 +363,7 @@ namespace track.infrastructure.data.Repositories
                 AND e.enable = 'True' AND e.typeOfApproval IN (0, 3, 4) ";
 
             // A null scalar result maps to 0.
-            var ret = _genericRepository.QueryScalar<int?>(sqlGetUsersCount, null).GetValueOrDefault();
-            return ret;
+            return _genericRepository.QueryScalar<int?>(sqlGetUsersCount, null).GetValueOrDefault();
         }
     }
 }

@@ -26,7 +26,7 @@ namespace track.infrastructure.data.Repositories
             // ISNULL replaces missing dates with 1900-01-01 so they map to a non-null DateTime.
             // ReturnDate is always that value here, because only rows with a null return date are
             // selected.
-            var sqlSelectReturnedCard = @"
+            var sqlSelectUnreturnedCard = @"
                 SET DATEFORMAT ymd;
                 SELECT 
                     v.idVisitors AS IdVisitor,
@@ -47,7 +47,7 @@ namespace track.infrastructure.data.Repositories
                   AND cReq.returnDate IS NULL
                   AND cReq.cardNumber = @CardNumber";
 
-            return _repository.QueryCustom<ReturnCardDto>(sqlSelectReturnedCard,
+            return _repository.QueryCustom<ReturnCardDto>(sqlSelectUnreturnedCard,
                 new { CardNumber = sanitizedCardNumber }).ToList();
         }
 
@@ -81,10 +81,9 @@ namespace track.infrastructure.data.Repositories
 
         public int GetMaxVisitorNumber()
         {
-            var sqlGetCountEmployee = @"SELECT MAX(number) FROM Visitors WHERE deletedAt IS NULL";
+            var sqlGetMaxVisitorNumber = @"SELECT MAX(number) FROM Visitors WHERE deletedAt IS NULL";
             // MAX over no rows yields null, which is returned as 0.
-            var ret = _repository.QueryScalar<int?>(sqlGetCountEmployee, null).GetValueOrDefault();
-            return ret;
+            return _repository.QueryScalar<int?>(sqlGetMaxVisitorNumber, null).GetValueOrDefault();
         }
     }
 }
