@@ -29,7 +29,7 @@ namespace track.infrastructure.data.Repositories
         /// This timeout is in seconds (ten minutes) and is used for writes as well as reads; only
         /// the audit insert and UpdateDeleteCustom's main command use Dapper's default.
         /// </summary>
-        private const int DefaultSelectCommandTimeoutSeconds = 600;
+        private const int DefaultCommandTimeoutSeconds = 600;
         private const int DeadlockRetryAttempts = 3;
         private const int DeadlockRetryBaseDelayMs = 150;
         private static readonly ConcurrentDictionary<Type, PropertyInfo> UpdatedAtPropertyCache = new ConcurrentDictionary<Type, PropertyInfo>();
@@ -91,7 +91,7 @@ namespace track.infrastructure.data.Repositories
                 using var connection = CreateConnection();
                 // The connection is disposed on return, which relies on Dapper's default buffering
                 // having already read all rows.
-                return connection.Query<T>(sql, parameters, commandTimeout: DefaultSelectCommandTimeoutSeconds);
+                return connection.Query<T>(sql, parameters, commandTimeout: DefaultCommandTimeoutSeconds);
             }
             catch (Exception ex)
             {
@@ -110,7 +110,7 @@ namespace track.infrastructure.data.Repositories
                     return default;
 
                 using var connection = CreateConnection();
-                return connection.QuerySingleOrDefault<T>(sql, parameters, commandTimeout: DefaultSelectCommandTimeoutSeconds);
+                return connection.QuerySingleOrDefault<T>(sql, parameters, commandTimeout: DefaultCommandTimeoutSeconds);
             }
             catch (Exception ex)
             {
@@ -141,7 +141,7 @@ namespace track.infrastructure.data.Repositories
                 var orderByClause = BuildOrderByClause<T>(orderBy);
 
                 // With no order given, SQL Server returns rows in no guaranteed order.
-                return connection.Query<T>($"SELECT * FROM {tableName}{whereClause}{orderByClause}", commandTimeout: DefaultSelectCommandTimeoutSeconds);
+                return connection.Query<T>($"SELECT * FROM {tableName}{whereClause}{orderByClause}", commandTimeout: DefaultCommandTimeoutSeconds);
             }
             catch (Exception ex)
             {
@@ -169,7 +169,7 @@ namespace track.infrastructure.data.Repositories
                 var deletedAtFilter = HasProperty<T>("DeletedAt") ? "deletedAt IS NULL AND " : "";
                 var sql = $"SELECT * FROM {tableName} WHERE {deletedAtFilter}{keyProperty.Name} = @Id";
 
-                return connection.QueryFirstOrDefault<T>(sql, new { Id = id }, commandTimeout: DefaultSelectCommandTimeoutSeconds);
+                return connection.QueryFirstOrDefault<T>(sql, new { Id = id }, commandTimeout: DefaultCommandTimeoutSeconds);
             }
             catch (Exception ex)
             {
@@ -180,7 +180,7 @@ namespace track.infrastructure.data.Repositories
 
         /// <summary>
         /// Retrieves all records from the database table where the specified column matches the given value.
-        /// This method is now a wrapper around GetByFilter to support generic column inspection.
+        /// This method is a wrapper around GetByFilter to support generic column inspection.
         /// </summary>
         public List<T> GetByColumn<T>(object value, string columnName, params CrudOrderBy[] orderBy) where T : class
         {
@@ -189,7 +189,7 @@ namespace track.infrastructure.data.Repositories
 
         /// <summary>
         /// Retrieves all records from the database table where all specified column-value pairs match.
-        /// This method is now a wrapper around GetByFilters to support generic column inspection.
+        /// This method is a wrapper around GetByFilters to support generic column inspection.
         /// </summary>
         public List<T> GetByColumns<T>(Dictionary<string, object> conditions, params CrudOrderBy[] orderBy) where T : class
         {
@@ -312,7 +312,7 @@ namespace track.infrastructure.data.Repositories
                         // ToList materialises the rows inside the try so a deadlock raised while
                         // reading is still caught here and retried, and the connection is disposed
                         // only after all rows are read.
-                        return connection.Query<T>(sql, parameters, commandTimeout: DefaultSelectCommandTimeoutSeconds).ToList();
+                        return connection.Query<T>(sql, parameters, commandTimeout: DefaultCommandTimeoutSeconds).ToList();
                     }
                     catch (SqlException ex) when (ex.Number == 1205 && attempt < DeadlockRetryAttempts)
                     {
@@ -440,7 +440,7 @@ namespace track.infrastructure.data.Repositories
                         // connection is disposed at the end of this block; the retry filter below
                         // depends on errors surfacing here rather than during later enumeration.
                         return connection.Query<TResult>(sql, types, (objects) => map(objects), parameters,
-                            splitOn: splitOn, commandTimeout: DefaultSelectCommandTimeoutSeconds);
+                            splitOn: splitOn, commandTimeout: DefaultCommandTimeoutSeconds);
                     }
                     catch (SqlException ex) when (ex.Number == 1205 && attempt < DeadlockRetryAttempts)
                     {
@@ -487,7 +487,7 @@ namespace track.infrastructure.data.Repositories
                     {
                         // The audit snapshot is taken before the change runs, using the same
                         // parameters, so it must select the rows the main command will affect.
-                        oldValues = connection.Query(sqlAudit, parameters, commandTimeout: DefaultSelectCommandTimeoutSeconds).ToList();
+                        oldValues = connection.Query(sqlAudit, parameters, commandTimeout: DefaultCommandTimeoutSeconds).ToList();
                     }
 
                     // ">= 0" counts success even when no row was affected, unlike Insert, Update
@@ -547,7 +547,7 @@ namespace track.infrastructure.data.Repositories
 
                 var sql = $"INSERT INTO {tableName} ({columns}) VALUES ({parameters})";
 
-                var response = connection.Execute(sql, entity, commandTimeout: DefaultSelectCommandTimeoutSeconds) > 0;
+                var response = connection.Execute(sql, entity, commandTimeout: DefaultCommandTimeoutSeconds) > 0;
 
                 cloudSyncWriter?.EnqueueIfEnabled(sql, entity, SendToCloud, connectionString);
 
@@ -600,7 +600,7 @@ namespace track.infrastructure.data.Repositories
                 var setParameters = string.Join(", ", properties.Select(x => $"[{x.Name}] = @{x.Name}"));
                 var sql = $"UPDATE {tableName} SET {setParameters} WHERE [{keyProperty.Name}] = @{keyProperty.Name}";
 
-                var response = connection.Execute(sql, entity, commandTimeout: DefaultSelectCommandTimeoutSeconds) > 0;
+                var response = connection.Execute(sql, entity, commandTimeout: DefaultCommandTimeoutSeconds) > 0;
 
                 cloudSyncWriter?.EnqueueIfEnabled(sql, entity, SendToCloud, connectionString);
 
@@ -693,7 +693,7 @@ namespace track.infrastructure.data.Repositories
                     parameters = new { Id = id };
                 }
 
-                response = connection.Execute(sql, parameters, commandTimeout: DefaultSelectCommandTimeoutSeconds) > 0;
+                response = connection.Execute(sql, parameters, commandTimeout: DefaultCommandTimeoutSeconds) > 0;
 
                 cloudSyncWriter?.EnqueueIfEnabled(sql, parameters, SendToCloud, connectionString);
 
@@ -713,7 +713,7 @@ namespace track.infrastructure.data.Repositories
 
         /// <summary>
         /// Deletes all records from the database table that corresponds to the type T where the specified column matches the given value.
-        /// This method is now a wrapper around DeleteByColumns to support generic column inspection.
+        /// This method is a wrapper around DeleteByColumns to support generic column inspection.
         /// </summary>
         public bool DeleteByColumn<T>(object value, string columnName) where T : class
         {
@@ -775,12 +775,12 @@ namespace track.infrastructure.data.Repositories
                     // "deletedAt IS NULL" keeps the first deletion time, so rows already
                     // soft-deleted are not counted and a repeat call returns false.
                     sql = $"UPDATE {tableName} SET deletedAt = @DeletedAt WHERE {whereClause} AND deletedAt IS NULL";
-                    response = connection.Execute(sql, parameters, commandTimeout: DefaultSelectCommandTimeoutSeconds) > 0;
+                    response = connection.Execute(sql, parameters, commandTimeout: DefaultCommandTimeoutSeconds) > 0;
                 }
                 else
                 {
                     sql = $"DELETE FROM {tableName} WHERE {whereClause}";
-                    response = connection.Execute(sql, parameters, commandTimeout: DefaultSelectCommandTimeoutSeconds) > 0;
+                    response = connection.Execute(sql, parameters, commandTimeout: DefaultCommandTimeoutSeconds) > 0;
                 }
 
                 // No audit entries are written for deletes by column.
@@ -1004,7 +1004,7 @@ namespace track.infrastructure.data.Repositories
                 using var connection = CreateConnection();
                 // Returns the affected-row count, or 0 on any error, so a failure looks like a
                 // command that matched nothing.
-                return connection.Execute(sql, parameters, commandTimeout: DefaultSelectCommandTimeoutSeconds);
+                return connection.Execute(sql, parameters, commandTimeout: DefaultCommandTimeoutSeconds);
             }
             catch (Exception ex)
             {
